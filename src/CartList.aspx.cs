@@ -20,7 +20,8 @@ public partial class CartList : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (Request.Cookies[ProductCMS.GetCookieName()] == null)
+        if (Request.Cookies[ProductCMS.GetCookieName()] == null || Session["CH_userid"] == null
+            || Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"] != (string)Session["CH_userid"])
         {
             DrabeTra.DrabeTra_fc.Show_Msg("请先登录", "../Yx_VipLogin.aspx");
             Response.End();

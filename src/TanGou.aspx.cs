@@ -63,14 +63,20 @@ public partial class TanGou : System.Web.UI.Page
                 myCommand1.Parameters["@Content"].Value = Request["beizhu"];
                 myCommand1.Parameters["@Pro_ID"].Value = Request["ID"];
                 sql_1.Open();
-                myCommand1.ExecuteNonQuery();
-                sql_1.Close();
+                try
+                {
+                    myCommand1.ExecuteNonQuery();
+                }
+                finally
+                {
+                    sql_1.Close();
+                }
+                DrabeTra.DrabeTra_fc.Show_Msg("谢谢你订购");
             }
             catch (Exception Ex)
             {
                 Response.Write(Ex.Message);
             }
-            DrabeTra.DrabeTra_fc.Show_Msg("谢谢你订购");
         }
         Bind(Convert.ToInt32(Request["YX_MID"]));
 

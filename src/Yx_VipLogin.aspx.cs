@@ -29,6 +29,7 @@ public partial class Yx_VipLogin : System.Web.UI.Page
                 HttpCookie cookie = new HttpCookie(ProductCMS.GetCookieName());
                 cookie.Values["CH_userid"] = UserID.ToString();
                 Response.Cookies.Add(cookie);
+                Session["CH_userid"] = UserID.ToString();
                 Response.Redirect("CartList.aspx", true);
             }
             DrabeTra_fc.Show_Msg("用户名或密码错误");

@@ -33,8 +33,12 @@ messages_page() {
 }
 moveclass_page() { [ "$(curl -s -o /dev/null -w '%{http_code}' $B/moveclass.aspx)" = 200 ]; }
 
+# a cart cookie that sign-in did not issue in this session counts as signed out
 signed_out_cart_goes_to_login() {
-  [ "$(curl -s $B/CartList.aspx)" = "<script>alert('请先登录');location.href='../Yx_VipLogin.aspx';</script>" ]
+  local out="<script>alert('请先登录');location.href='../Yx_VipLogin.aspx';</script>"
+  login guest guest > /dev/null && sed -i 's/CH_userid=2/CH_userid=1/' "$tmp/guest"
+  [ "$(curl -s $B/CartList.aspx)" = "$out" ] && [ "$(curl -s -b 'ShopUser=CH_userid=1' $B/CartList.aspx)" = "$out" ] &&
+    [ "$(cart guest)" = "$out" ]
 }
 sign_in() {
   local bad=$(curl -s -i -d 'UserName=demo&PassWord=nope' $B/Yx_VipLogin.aspx)
@@ -77,7 +81,8 @@ group_buy_order() {
 }
 group_buy_order_branches() {
   curl -s "$B/TanGou.aspx?YX_MID=1" -d 'Flag=Save&ID=1&buy_num=3' > /dev/null
-  has "$(curl -s "$B/TanGou.aspx?YX_MID=1" -d 'Flag=Save&ID=1&buy_num=many')" 'Input string was not in a correct format' &&
+  local p=$(curl -s "$B/TanGou.aspx?YX_MID=1" -d 'Flag=Save&ID=1&buy_num=many')
+  has "$p" 'Input string was not in a correct format' && lacks "$p" '谢谢你订购' &&
     [ "$(sql 'select ProInfo, Plany_Num from TanGou where Pro_ID=1')" = '没有选择|3' ]
 }
 
