@@ -16,18 +16,24 @@ public class ProfileCommon
         string Name = HttpContext.Current.Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         YX_sql exsql = new YX_sql();
         exsql.Open();
-        foreach (string id in ShoppingCart)
+        try
         {
-            SqlCommand cmd = new SqlCommand("update YXShop_Cart set Quantity=Quantity+1 where ProductId=@ProductId and ShopUserID=@ShopUserID", exsql.con);
-            cmd.Parameters.AddWithValue("@ProductId", id);
-            cmd.Parameters.AddWithValue("@ShopUserID", Name);
-            if (cmd.ExecuteNonQuery() == 0)
+            foreach (string id in ShoppingCart)
             {
-                cmd.CommandText = "insert into YXShop_Cart (ProductId,ShopUserID,ProductName,ProductImage,Price,Quantity)"
-                    + " select YX_ID,@ShopUserID,YX_ProductName,YX_Spic,YX_ProPrice,1 from YX_Product where YX_Veri=1 and YX_ID=@ProductId";
-                cmd.ExecuteNonQuery();
+                SqlCommand cmd = new SqlCommand("update YXShop_Cart set Quantity=Quantity+1 where ProductId=@ProductId and ShopUserID=@ShopUserID", exsql.con);
+                cmd.Parameters.AddWithValue("@ProductId", id);
+                cmd.Parameters.AddWithValue("@ShopUserID", Name);
+                if (cmd.ExecuteNonQuery() == 0)
+                {
+                    cmd.CommandText = "insert into YXShop_Cart (ProductId,ShopUserID,ProductName,ProductImage,Price,Quantity)"
+                        + " select YX_ID,@ShopUserID,YX_ProductName,YX_Spic,YX_ProPrice,1 from YX_Product where YX_Veri=1 and YX_ID=@ProductId";
+                    cmd.ExecuteNonQuery();
+                }
             }
         }
-        exsql.Close();
+        finally
+        {
+            exsql.Close();
+        }
     }
 }

@@ -21,9 +21,16 @@ public partial class Yx_VipLogin : System.Web.UI.Page
             myCommand.Parameters.Add(new SqlParameter("@PassWord", SqlDbType.VarChar, 50));
             myCommand.Parameters["@UserName"].Value = Request.Form["UserName"].Trim();
             myCommand.Parameters["@PassWord"].Value = FormsAuthentication.HashPasswordForStoringInConfigFile(Request.Form["PassWord"] ?? "", "MD5");
+            object UserID;
             exsql.Open();
-            object UserID = myCommand.ExecuteScalar();
-            exsql.Close();
+            try
+            {
+                UserID = myCommand.ExecuteScalar();
+            }
+            finally
+            {
+                exsql.Close();
+            }
             if (UserID != null)
             {
                 HttpCookie cookie = new HttpCookie(ProductCMS.GetCookieName());
