@@ -32,7 +32,7 @@ public partial class CartList : System.Web.UI.Page
 
 
 
-            ProfileCommon UCc = new ProfileCommon();;
+            ProfileCommon UCc = new ProfileCommon();
             string id_Code = Request.QueryString["addItem"];
 
          
@@ -105,12 +105,12 @@ public partial class CartList : System.Web.UI.Page
 
     private void DelShoppCart(string id)
     {
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"].ToString();
+        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
                     SQLHelper exesql = new SQLHelper();
                     StringBuilder sql = new StringBuilder();
                     sql.AppendFormat("DELETE FROM YXShop_Cart WHERE ProductId ='{0}' and ShopUserID ='{1}'", id.Replace("'", "''"), Name.Replace("'", "''"));
                     exesql.ExecScalar(sql.ToString());
-        Response.Write(@ShoppingCartControl());
+        Response.Write(ShoppingCartControl());
                                
     }
     private void ShoppCartMod(string ProCouert, string ProID)
@@ -124,7 +124,7 @@ public partial class CartList : System.Web.UI.Page
                 int Kec = 0;
                 int ProductID = 0;
                 int.TryParse(ProID, out ProductID);
-                string qr = "select YX_KcNum from yx_product where yx_veri=1 and yx_id=" + ProductID + "";
+                string qr = "select YX_KcNum from yx_product where yx_veri=1 and yx_id=" + ProductID;
                 SqlDataReader dr2 = exsql.Re_dr(qr);
 
                 if (dr2.Read())
@@ -150,7 +150,7 @@ public partial class CartList : System.Web.UI.Page
 
         }
 
-        Response.Write(@ShoppingCartControl());
+        Response.Write(ShoppingCartControl());
     }
 
     /// <summary>
@@ -159,7 +159,7 @@ public partial class CartList : System.Web.UI.Page
     public void UpQuantity(string ProID, string ProCouert)
     {
 
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"].ToString();
+        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         SQLHelper exesql = new SQLHelper();
         StringBuilder sql = new StringBuilder();
         sql.AppendFormat("update YXShop_Cart set Quantity={0} where ProductId ='{1}' and ShopUserID ='{2}'", ProCouert, ProID.Replace("'", "''"), Name.Replace("'", "''"));
@@ -173,7 +173,7 @@ public partial class CartList : System.Web.UI.Page
     /// </summary>
     public void DQuantity(string ProID)
     {
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"].ToString();
+        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         SQLHelper exesql = new SQLHelper();
         StringBuilder sql = new StringBuilder();
      
@@ -205,12 +205,11 @@ public partial class CartList : System.Web.UI.Page
 
    public DataSet SShoppingCart()
     {
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"].ToString();
+        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         SQLHelper exesql = new SQLHelper();
         StringBuilder sql = new StringBuilder();
         sql.AppendFormat("select * from YXShop_Cart where ShopUserID='{0}'", Name.Replace("'", "''"));
-        DataSet ds = exesql.GetDataSet(sql.ToString());
-        return ds;
+        return exesql.GetDataSet(sql.ToString());
     }
 
 
@@ -238,7 +237,7 @@ public partial class CartList : System.Web.UI.Page
                     IntergarlImg = ds.Tables[0].Rows[i]["NeedIntegral"].ToString();
                 }
 
-                temp.Append("" + IntergarlImg + "</span></li>");
+                temp.Append(IntergarlImg + "</span></li>");
                 temp.Append("<li class=\"shop4-6\"><input type=\"text\" style=\"width:36px\" value=\"" + ds.Tables[0].Rows[i]["Quantity"].ToString() + "\" onBlur=\"UpdataShoppCart(this.value,'" + ds.Tables[0].Rows[i]["ProductId"].ToString() + "')\"></input></li>");
                 temp.Append("<li class=\"shop4-7\"><span style=\"color:#FF6600; font-weight:700\">"+ (Convert.ToDecimal(ds.Tables[0].Rows[i]["Price"].ToString()) * Convert.ToInt32(ds.Tables[0].Rows[i]["Quantity"].ToString()))+"</span></li>");
 

@@ -115,7 +115,7 @@ public partial class TanGou : System.Web.UI.Page
     private string Bind(int id)
     {
         StringBuilder sb = new StringBuilder();
-        string cmdtxt = "select YX_BMa,YX_Spic,YX_ProductName,YX_ProCon,YX_ProDw,YX_ProPrice from YX_Product where YX_ID=" + id + "";
+        string cmdtxt = "select YX_BMa,YX_Spic,YX_ProductName,YX_ProCon,YX_ProDw,YX_ProPrice from YX_Product where YX_ID=" + id;
         YX_sql exsql = new YX_sql();
         SqlDataReader mydr;
         mydr = exsql.Re_dr(cmdtxt);
