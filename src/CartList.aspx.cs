@@ -32,7 +32,7 @@ public partial class CartList : System.Web.UI.Page
 
 
 
-            ProfileCommon UCc = new ProfileCommon();
+            ProfileCommon profile = new ProfileCommon();
             string id_Code = Request.QueryString["addItem"];
 
          
@@ -52,8 +52,8 @@ public partial class CartList : System.Web.UI.Page
                         break;
                     case "Edits":
                         string PIC = Request.Form["proID"].Trim();
-                        string PCountImg = Request.Form["count"].Trim();
-                        ShoppCartMod(PCountImg,PIC);
+                        string PCount = Request.Form["count"].Trim();
+                        ShoppCartMod(PCount,PIC);
                         break;
                 }
                 Response.End();
@@ -66,8 +66,8 @@ public partial class CartList : System.Web.UI.Page
 
             if (!string.IsNullOrEmpty(id_Code))
             {
-                UCc.ShoppingCart.Add(id_Code);
-                UCc.Save();
+                profile.ShoppingCart.Add(id_Code);
+                profile.Save();
                
 
                 Response.Redirect("~/CartList.aspx", true);
@@ -105,41 +105,41 @@ public partial class CartList : System.Web.UI.Page
 
     private void DelShoppCart(string id)
     {
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
+        string UserID = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
                     SQLHelper exesql = new SQLHelper();
                     StringBuilder sql = new StringBuilder();
-                    sql.AppendFormat("DELETE FROM YXShop_Cart WHERE ProductId ='{0}' and ShopUserID ='{1}'", id.Replace("'", "''"), Name.Replace("'", "''"));
+                    sql.AppendFormat("DELETE FROM YXShop_Cart WHERE ProductId ='{0}' and ShopUserID ='{1}'", id.Replace("'", "''"), UserID.Replace("'", "''"));
                     exesql.ExecScalar(sql.ToString());
         Response.Write(ShoppingCartControl());
                                
     }
-    private void ShoppCartMod(string ProCouert, string ProID)
+    private void ShoppCartMod(string ProCount, string ProID)
     {
         YX_sql exsql = new YX_sql();
         int RegQuantity = 0;
-        if (int.TryParse(InputText(ProCouert, 10), out RegQuantity))
+        if (int.TryParse(InputText(ProCount, 10), out RegQuantity))
         {
             if (RegQuantity > 0)
             {
-                int Kec = 0;
+                int KcNum = 0;
                 int ProductID = 0;
                 int.TryParse(ProID, out ProductID);
                 string qr = "select YX_KcNum from yx_product where yx_veri=1 and yx_id=" + ProductID;
-                SqlDataReader dr2 = exsql.Re_dr(qr);
+                SqlDataReader dr = exsql.Re_dr(qr);
 
-                if (dr2.Read())
+                if (dr.Read())
                 {
-                    Kec = System.Convert.ToInt32(dr2["YX_KcNum"].ToString());
+                    KcNum = System.Convert.ToInt32(dr["YX_KcNum"].ToString());
                 }
-                dr2.Close();
+                dr.Close();
                 exsql.Close();
-                if (Kec > RegQuantity)
+                if (KcNum > RegQuantity)
                 {
                     UpQuantity(ProID, RegQuantity.ToString());
                 }
-                else if (Kec == RegQuantity)
+                else if (KcNum == RegQuantity)
                 {
-                    UpQuantity(ProID, Kec.ToString());
+                    UpQuantity(ProID, KcNum.ToString());
                 }
             }
             else if (RegQuantity <= 0)
@@ -156,13 +156,13 @@ public partial class CartList : System.Web.UI.Page
     /// <summary>
     /// 修改购物车数量
     /// </summary>
-    public void UpQuantity(string ProID, string ProCouert)
+    public void UpQuantity(string ProID, string ProCount)
     {
 
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
+        string UserID = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         SQLHelper exesql = new SQLHelper();
         StringBuilder sql = new StringBuilder();
-        sql.AppendFormat("update YXShop_Cart set Quantity={0} where ProductId ='{1}' and ShopUserID ='{2}'", ProCouert, ProID.Replace("'", "''"), Name.Replace("'", "''"));
+        sql.AppendFormat("update YXShop_Cart set Quantity={0} where ProductId ='{1}' and ShopUserID ='{2}'", ProCount, ProID.Replace("'", "''"), UserID.Replace("'", "''"));
         exesql.ExecSQL(sql.ToString());
     }
 
@@ -173,11 +173,11 @@ public partial class CartList : System.Web.UI.Page
     /// </summary>
     public void DQuantity(string ProID)
     {
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
+        string UserID = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         SQLHelper exesql = new SQLHelper();
         StringBuilder sql = new StringBuilder();
      
-            sql.AppendFormat("DELETE FROM YXShop_Cart WHERE ProductId ='{0}' and ShopUserID ='{1}'", ProID.Replace("'", "''"), Name.Replace("'", "''"));
+            sql.AppendFormat("DELETE FROM YXShop_Cart WHERE ProductId ='{0}' and ShopUserID ='{1}'", ProID.Replace("'", "''"), UserID.Replace("'", "''"));
      
 
         exesql.ExecSQL(sql.ToString());
@@ -205,10 +205,10 @@ public partial class CartList : System.Web.UI.Page
 
    public DataSet SShoppingCart()
     {
-        string Name = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
+        string UserID = Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         SQLHelper exesql = new SQLHelper();
         StringBuilder sql = new StringBuilder();
-        sql.AppendFormat("select * from YXShop_Cart where ShopUserID='{0}'", Name.Replace("'", "''"));
+        sql.AppendFormat("select * from YXShop_Cart where ShopUserID='{0}'", UserID.Replace("'", "''"));
         return exesql.GetDataSet(sql.ToString());
     }
 
@@ -231,13 +231,13 @@ public partial class CartList : System.Web.UI.Page
                 temp.Append("<li class=\"shop4-4\"><span style=\"color:#FF6600; font-weight:700\">" + ds.Tables[0].Rows[i]["Price"].ToString() + "</span></li><li class=\"shop4-8\"><span style=\"color:#FF6600; font-weight:700\">");
 
 
-                string IntergarlImg = "" ;
+                string Integral = "";
                 if (ds.Tables[0].Rows[i]["NeedIntegral"].ToString() != "0")
                 {
-                    IntergarlImg = ds.Tables[0].Rows[i]["NeedIntegral"].ToString();
+                    Integral = ds.Tables[0].Rows[i]["NeedIntegral"].ToString();
                 }
 
-                temp.Append(IntergarlImg + "</span></li>");
+                temp.Append(Integral + "</span></li>");
                 temp.Append("<li class=\"shop4-6\"><input type=\"text\" style=\"width:36px\" value=\"" + ds.Tables[0].Rows[i]["Quantity"].ToString() + "\" onBlur=\"UpdataShoppCart(this.value,'" + ds.Tables[0].Rows[i]["ProductId"].ToString() + "')\"></input></li>");
                 temp.Append("<li class=\"shop4-7\"><span style=\"color:#FF6600; font-weight:700\">"+ (Convert.ToDecimal(ds.Tables[0].Rows[i]["Price"].ToString()) * Convert.ToInt32(ds.Tables[0].Rows[i]["Quantity"].ToString()))+"</span></li>");
 

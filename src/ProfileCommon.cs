@@ -13,7 +13,7 @@ public class ProfileCommon
 
     public void Save()
     {
-        string Name = HttpContext.Current.Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
+        string UserID = HttpContext.Current.Request.Cookies[ProductCMS.GetCookieName()].Values["CH_userid"];
         YX_sql exsql = new YX_sql();
         exsql.Open();
         try
@@ -22,7 +22,7 @@ public class ProfileCommon
             {
                 SqlCommand cmd = new SqlCommand("update YXShop_Cart set Quantity=Quantity+1 where ProductId=@ProductId and ShopUserID=@ShopUserID", exsql.con);
                 cmd.Parameters.AddWithValue("@ProductId", id);
-                cmd.Parameters.AddWithValue("@ShopUserID", Name);
+                cmd.Parameters.AddWithValue("@ShopUserID", UserID);
                 if (cmd.ExecuteNonQuery() == 0)
                 {
                     cmd.CommandText = "insert into YXShop_Cart (ProductId,ShopUserID,ProductName,ProductImage,Price,Quantity)"

@@ -38,8 +38,8 @@ public partial class TanGou : System.Web.UI.Page
             }
             try
             {
-                YX_sql sql_1 = new YX_sql();
-                SqlCommand myCommand1 = new SqlCommand(str, sql_1.con);
+                YX_sql exsql = new YX_sql();
+                SqlCommand myCommand1 = new SqlCommand(str, exsql.con);
                 myCommand1.Parameters.Add(new SqlParameter("@ProInfo", SqlDbType.VarChar, 50));
                 myCommand1.Parameters.Add(new SqlParameter("@Plany_Num", SqlDbType.Int));
                 myCommand1.Parameters.Add(new SqlParameter("@Plany_Price", SqlDbType.VarChar, 50));
@@ -62,14 +62,14 @@ public partial class TanGou : System.Web.UI.Page
                 myCommand1.Parameters["@ComPany_ddr"].Value = Request["address"];
                 myCommand1.Parameters["@Content"].Value = Request["beizhu"];
                 myCommand1.Parameters["@Pro_ID"].Value = Request["ID"];
-                sql_1.Open();
+                exsql.Open();
                 try
                 {
                     myCommand1.ExecuteNonQuery();
                 }
                 finally
                 {
-                    sql_1.Close();
+                    exsql.Close();
                 }
                 DrabeTra.DrabeTra_fc.Show_Msg("谢谢你订购");
             }
